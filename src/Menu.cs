@@ -14,6 +14,7 @@ public class Menu : MonoBehaviour
     public Button PlayClientButton;
     public Button QuitButton;
     public Button OptionButton;
+    public GameObject OptionsPanel;
 
     private void Start()
     {
@@ -65,5 +66,6 @@ public class Menu : MonoBehaviour
     
     public void Options()
     {
+        OptionsPanel.SetActive(!OptionsPanel.activeSelf);
     }
 }
