@@ -45,9 +45,9 @@ public static class Scenes
 
     static T Make<T>(string name, Transform parent = null) where T : Component => Make(name, parent, typeof(T)).GetComponent<T>();
 
-    /// <summary>What the inspector sets: a private [SerializeField] field.</summary>
+    /// <summary>What the inspector sets: a serialized field, private ones included.</summary>
     public static void Inspect(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 
     static AudioClip Clip(string name) => new() { name = name };
     static Texture2D Picture(string name) => new() { name = name };
