@@ -39,14 +39,13 @@ namespace Unity.Netcode
         public Action<ulong> OnClientConnectedCallback, OnClientDisconnectCallback;
         public bool IsHost { get; private set; }
         public bool IsServer { get; private set; }
-        public bool IsClient { get; private set; }
         public ulong LocalClientId { get; private set; }
 
         void Awake() => Singleton = this;
 
         public bool StartHost()
         {
-            IsHost = IsServer = IsClient = true;
+            IsHost = IsServer = true;
             LocalClientId = ServerClientId;
             Instantiate(NetworkConfig.PlayerPrefab).GetComponent<NetworkObject>().SpawnWithOwnership(LocalClientId);
             OnClientConnectedCallback?.Invoke(LocalClientId);
@@ -55,31 +54,28 @@ namespace Unity.Netcode
 
         public bool StartClient()
         {
-            IsClient = true;
             var data = GetComponent<Transports.UTP.UnityTransport>().ConnectionData;
             Debug.Log($"Client: connecting to {data.Address}:{data.Port} (no server in this stand-in)");
             return true;
         }
 
-        public void Shutdown() => IsHost = IsServer = IsClient = false;
+        public void Shutdown() => IsHost = IsServer = false;
     }
 
     public sealed class NetworkObject : MonoBehaviour
     {
         public ulong OwnerClientId { get; private set; }
-        public bool IsSpawned { get; private set; }
 
         public void Spawn() => SpawnWithOwnership(NetworkManager.ServerClientId);
 
         public void SpawnWithOwnership(ulong clientId)
         {
-            (OwnerClientId, IsSpawned) = (clientId, true);
+            OwnerClientId = clientId;
             foreach (var b in GetComponentsInChildren<NetworkBehaviour>()) b.OnNetworkSpawn();
         }
 
         public void Despawn(bool destroy = true)
         {
-            IsSpawned = false;
             if (destroy) Destroy(gameObject);
         }
     }

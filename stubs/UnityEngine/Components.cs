@@ -114,7 +114,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
         public float GetFloat(string name) => Get<float>(StringToHash(name));
         public bool GetBool(int id) => Get<bool>(id);
-        public int GetInteger(string name) => Get<int>(StringToHash(name));
         public void Update(float deltaTime) { }
         public void Play(int stateNameHash, int layer, float normalizedTime) => state = stateNameHash;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new() { fullPathHash = state };

@@ -73,8 +73,6 @@ namespace UnityEngine
 
         public static Vector2Int zero => default;
         public static implicit operator Vector2(Vector2Int v) => new(v.x, v.y);
-        public static bool operator ==(Vector2Int a, Vector2Int b) => a.Equals(b);
-        public static bool operator !=(Vector2Int a, Vector2Int b) => !a.Equals(b);
         public bool Equals(Vector2Int other) => x == other.x && y == other.y;
         public override bool Equals(object other) => other is Vector2Int v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y);
@@ -148,8 +146,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new();
-        public static void InitState(int seed) => random = new System.Random(seed);
+        static readonly System.Random random = new();
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)random.NextDouble() * (maxInclusive - minInclusive);
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : random.Next(minInclusive, maxExclusive);
     }
@@ -186,9 +183,6 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) => (this.center, this.size) = (center, size);
         public Vector3 min => center - size / 2;
         public Vector3 max => center + size / 2;
-
-        public bool Contains(Vector3 p) =>
-            p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
 
         public bool Intersects(Bounds b) =>
             min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
