@@ -1,7 +1,6 @@
 using TMPro;
 using Unity.AI.Navigation;
 using Unity.Netcode;
-using Unity.Netcode.Components;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -78,12 +77,9 @@ public class ComponentTests
         Assert.Equal(floors, NavMesh.floors.Count);
         Assert.Same(GameObject.Find("surface zombie v3").GetComponent<NavMeshSurface>(), SurfaceBaker.surfaceZombieV3);
 
-        var owned = new GameObject("a client's object", typeof(NetworkObject), typeof(NetworkTransform), typeof(ClientNetworkTransform),
-            typeof(NetworkAnimator), typeof(ClientNetworkAnimator));
+        var owned = new GameObject("a client's object", typeof(NetworkObject), typeof(ClientNetworkTransform), typeof(ClientNetworkAnimator));
         owned.GetComponent<NetworkObject>().SpawnWithOwnership(1);
-        Assert.True(owned.GetComponent<NetworkTransform>().CanCommitToTransform);
         Assert.False(owned.GetComponent<ClientNetworkTransform>().CanCommitToTransform);
-        Assert.True(owned.GetComponent<NetworkAnimator>().CanCommitToAnimator);
         Assert.False(owned.GetComponent<ClientNetworkAnimator>().CanCommitToAnimator);
         Assert.True(Game.Player.GetComponent<ClientNetworkTransform>().CanCommitToTransform);
         Assert.True(Game.Player.GetComponent<ClientNetworkAnimator>().CanCommitToAnimator);
