@@ -57,7 +57,7 @@ public static class Commands
                     Frames(1);
                     break;
                 case "key":
-                    Input.held.UnionWith(words[1].Split('+').Select(Enum.Parse<KeyCode>));
+                    Input.held.UnionWith(words[1].Split('+').Select(Enum.Parse<KeyCode>).ToList());
                     Frames(FramesAt(2));
                     Input.held.Clear();
                     break;

@@ -74,10 +74,7 @@ namespace Unity.Netcode
             foreach (var b in GetComponentsInChildren<NetworkBehaviour>()) b.OnNetworkSpawn();
         }
 
-        public void Despawn(bool destroy = true)
-        {
-            if (destroy) Destroy(gameObject);
-        }
+        public void Despawn() => Destroy(gameObject);
     }
 
     public abstract class NetworkBehaviour : MonoBehaviour
