@@ -41,6 +41,14 @@ public static class View
         CameraView();
     }
 
+    /// <summary>How far the target is from straight ahead, in degrees seen from above: negative left, positive right.</summary>
+    public static double Bearing(Transform eye, Vector3 target)
+    {
+        var to = target - eye.position;
+        var bearing = (Math.Atan2(to.x, to.z) - Math.Atan2(eye.forward.x, eye.forward.z)) * 180 / Math.PI;
+        return (bearing + 540) % 360 - 180;
+    }
+
     static void CameraView()
     {
         var cam = Camera.allCameras.FirstOrDefault();
@@ -50,8 +58,7 @@ public static class View
         foreach (var zombie in GameObject.FindGameObjectsWithTag("Zombie"))
         {
             var to = zombie.transform.position - cam.transform.position;
-            var bearing = (Math.Atan2(to.x, to.z) - Math.Atan2(cam.transform.forward.x, cam.transform.forward.z)) * 180 / Math.PI;
-            bearing = (bearing + 540) % 360 - 180;
+            var bearing = Bearing(cam.transform, zombie.transform.position);
             if (Math.Abs(bearing) > 90) continue;
             var dead = zombie.GetComponent<Animator>().GetBool(Animator.StringToHash("IsDead")) ? ", dead" : "";
             Console.WriteLine($"  zombie {to.magnitude:0.0} m away, {Math.Abs(bearing):0.0} deg {(bearing < 0 ? "left" : "right")}{dead}");

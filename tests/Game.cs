@@ -64,9 +64,7 @@ public static class Game
     {
         var eye = Player.GetComponentInChildren<Camera>().transform;
         var zombie = Zombies.OrderBy(z => Vector3.Distance(z.transform.position, eye.position)).First();
-        var to = zombie.transform.position - eye.position;
-        var bearing = (Math.Atan2(to.x, to.z) - Math.Atan2(eye.forward.x, eye.forward.z)) * 180 / Math.PI;
-        Run(FormattableString.Invariant($"mouse {((bearing + 540) % 360 - 180) / 5} 0"));
+        Run(FormattableString.Invariant($"mouse {View.Bearing(eye, zombie.transform.position) / 5} 0"));
         return zombie;
     }
 }

@@ -78,7 +78,7 @@ namespace Unity.AI.Navigation
         {
             NavMesh.floors.Clear();
             foreach (var f in GetComponentsInChildren<MeshFilter>().Where(f => f.mesh != null))
-                NavMesh.floors.Add(new Bounds(f.mesh.bounds.center + f.transform.position, f.mesh.bounds.size));
+                NavMesh.floors.Add(f.worldBounds);
         }
     }
 }

@@ -79,6 +79,15 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
+
+        internal Bounds worldBounds
+        {
+            get
+            {
+                var b = mesh.bounds;
+                return new(b.center + transform.position, b.size);
+            }
+        }
     }
 
     public class MeshRenderer : Component

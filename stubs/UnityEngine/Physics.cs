@@ -50,14 +50,7 @@ namespace UnityEngine
     /// <summary>Takes its bounds from the mesh of the object's MeshFilter.</summary>
     public class MeshCollider : Collider
     {
-        public override Bounds bounds
-        {
-            get
-            {
-                var b = GetComponent<MeshFilter>().mesh.bounds;
-                return new(b.center + transform.position, b.size);
-            }
-        }
+        public override Bounds bounds => GetComponent<MeshFilter>().worldBounds;
     }
 
     public class CharacterController : Collider
