@@ -59,7 +59,7 @@ public static class Commands
                 case "key":
                     Input.held.UnionWith(words[1].Split('+').Select(Enum.Parse<KeyCode>).ToList());
                     Frames(FramesAt(2));
-                    Input.held.Clear();
+                    Input.Release();
                     break;
                 case "mouse":
                     words = line.Trim().Split(' ');

@@ -1,4 +1,5 @@
 using System;
+using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -50,6 +51,8 @@ public class PauseScript : MonoBehaviour
     public void RetourMenuPrincipal()
     {
         Debug.Log("Retour Menu principal");
+        NetworkManager.Singleton.Shutdown();
+        if (HostManager.Instance != null) Destroy(HostManager.Instance.gameObject);
         SceneManager.LoadScene("Menu");
 
     }

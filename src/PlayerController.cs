@@ -150,9 +150,9 @@ public class PlayerController : NetworkBehaviour
     }
     private void Start()
     {
-        string upString = PlayerPrefs.GetString("Up","W");
+        string upString = PlayerPrefs.GetString("Up","Z");
         string downString = PlayerPrefs.GetString("Down","S");
-        string leftString = PlayerPrefs.GetString("Left","A");
+        string leftString = PlayerPrefs.GetString("Left","Q");
         string rightString = PlayerPrefs.GetString("Right","D");
         string sprintString = PlayerPrefs.GetString("Sprint","LeftShift");
         string jumpString = PlayerPrefs.GetString("Jump","Space");

@@ -64,8 +64,8 @@ public class GameTests
         var body = Game.Player.transform;
         var start = body.position;
         var clock = Game.Hud("ChronoText");
-        Game.Run("key W 25", "key D 25");
-        Assert.True(Vector3.Distance(start + new Vector3(2.5f, 0, 2.5f), body.position) < 1e-3f);
+        Game.Run("key Z 25", "key Q 25");
+        Assert.True(Vector3.Distance(start + new Vector3(-2.5f, 0, 2.5f), body.position) < 1e-3f);
         Game.Run("key LeftShift+S 25");
         Assert.Equal(start.z - 2.5f, body.position.z, 3);
         Assert.InRange(Game.Player.energy, 70, 85);
@@ -88,21 +88,20 @@ public class GameTests
         Assert.Contains("gui label \"28/30\"", shown);
         Assert.Contains("sound Shoot x2", shown);
         Assert.Contains("gui texture Auto", shown);
-        shown = Game.Run("key B", "wait 0.3", "key Mouse0 30", "show");
-        Assert.Contains("gui label \"27/30\"", shown);
+        shown = Game.Run("key B", "wait 0.3", "key Mouse0 13", "key Mouse0 13", "key Mouse0 13", "show");
+        Assert.Contains("gui label \"25/30\"", shown);
         Assert.Contains("gui texture Manuel", shown);
         Assert.Contains("gui texture Auto", Game.Run("key B", "show"));
+        shown = Game.Run("key Mouse0 320", "key Mouse0", "show");
+        Assert.Contains("gui label \"0/30\"", shown);
+        Assert.Contains("sound Empty x1", shown);
+        Assert.Contains("Appuyer sur R pour recharger", shown);
         Assert.Contains("gui label \"R/30\"", Game.Run("key R", "show"));
         Assert.Contains("gui label \"30/30\"", Game.Run("wait 3.1", "show"));
 
-        var shoot = Game.Player.GetComponent<PlayerShoot>();
         Game.Run("key Mouse1 30");
         Assert.Equal(30, Game.Player.GetComponentInChildren<Camera>().fieldOfView);
-        Assert.Equal(25, shoot.lumiere.range);
-        shoot.Weapon.NbBalleRestante = 0;
-        shown = Game.Run("key Mouse0", "show");
-        Assert.Contains("sound Empty x1", shown);
-        Assert.Contains("Appuyer sur R pour recharger", shown);
+        Assert.Equal(25, Game.Player.GetComponent<PlayerShoot>().lumiere.range);
     }
 
     [Fact]
@@ -222,7 +221,7 @@ public class GameTests
         Assert.Contains("cursor visible, None", shown);
         Assert.Contains("texture Viseur (x:960.00, y:540.00, width:0.00", shown);
         var (position, facing) = (Game.Player.transform.position, Game.Player.transform.rotation);
-        Game.Run("key W 10", "mouse 3 0");
+        Game.Run("key Z 10", "mouse 3 0");
         Assert.Equal(position, Game.Player.transform.position);
         Assert.Equal(facing, Game.Player.transform.rotation);
 
@@ -231,6 +230,8 @@ public class GameTests
         Assert.Contains("cursor hidden, Locked", shown);
         Game.Run("key Escape", "click MainMenu", "wait 0.1");
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Game.Run("click PlayHostButton", "key L", "wait 1");
+        Assert.Equal("Vague 1", Game.Hud("VagueText"));
 
         Game.Host("key Escape", "click QuitGame");
         Assert.True(Application.hasQuit);

@@ -78,7 +78,7 @@ public class MenuTests
         Assert.Contains("KeyJump: \"Space\"", options);
         Game.Run("click PlayHostButton", "wait 0.1", "key L", "wait 1.5");
         var before = Game.Player.transform.position;
-        Game.Run("key W 25");
+        Game.Run("key Z 25");
         Assert.Equal(before, Game.Player.transform.position);
         Game.Run("key I 25");
         Assert.True(Game.Player.transform.position.z > before.z + 2);

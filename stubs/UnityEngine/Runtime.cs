@@ -38,6 +38,13 @@ namespace UnityEngine
         public static float GetAxis(string axisName) => axes.GetValueOrDefault(axisName);
         public static Vector3 mousePosition => new(Screen.width / 2f, Screen.height / 2f);
         internal static void EndFrame() => previous = new(held);
+
+        /// <summary>Stand-in only: lets go of every key, as between two of the start's commands, so that the next press is down again.</summary>
+        public static void Release()
+        {
+            held.Clear();
+            EndFrame();
+        }
     }
 
     public enum CursorLockMode { None, Locked, Confined }
