@@ -25,8 +25,9 @@ public class Animatorcontrol : NetworkBehaviour
     {
         if (Time.time - T > 1)
         {
+            float elapsed = Time.time - T;
             T = Time.time;
-            _velocity = Vector3.Distance(oldPosition, transform.position) * 100;
+            _velocity = Vector3.Distance(oldPosition, transform.position) / elapsed;
             oldPosition = transform.position;
 
             var normalizedValue = _velocity / 8.5f;

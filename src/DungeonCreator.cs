@@ -129,7 +129,7 @@ public class DungeonCreator : MonoBehaviour
     /// <summary>
     /// Each non-spawn node, corridors included, draws one prefab index. Only rooms then place three
     /// props. Positions come from [corner + 4, corner - 4), so a room narrower than 8 on an axis
-    /// makes Next throw. At exactly 8 the position is always corner + 4.
+    /// gets none. At exactly 8 the position is always corner + 4.
     /// </summary>
     private void CreateObjects(){
         List<GameObject> objects = new List<GameObject>(){obj1,obj2,obj3};
@@ -143,12 +143,13 @@ public class DungeonCreator : MonoBehaviour
 
         foreach (var room in listoOfRooms)
         {
+            bool assezGrande = room.TopRightAreaCorner.x - room.BotomLeftAreaCorner.x >= 8 && room.TopRightAreaCorner.y - room.BotomLeftAreaCorner.y >= 8;
             if(!IsSpawn(room)){
                 //choisir aléatoirement un object dans la lsite objects
                 obj = objects[random.Next(0,objects.Count)];
 
                 if(obj == obj1){
-                    if(!room.IsCorridor){
+                    if(!room.IsCorridor && assezGrande){
                         // NextDouble is in [0, 1), so the integer part is 0. After the clamp the
                         // scale lies in [0, 0.5], and every draw at or above 0.5 becomes exactly
                         // 0.5.
@@ -202,7 +203,7 @@ public class DungeonCreator : MonoBehaviour
                     }
                 }
                 if(obj == obj2){
-                    if(!room.IsCorridor){
+                    if(!room.IsCorridor && assezGrande){
                         randomPositionX = random.Next(room.BotomLeftAreaCorner.x + 4,room.TopRightAreaCorner.x - 4);
                         randomPositionY = random.Next(room.BotomLeftAreaCorner.y + 4,room.TopRightAreaCorner.y - 4);
                         Vector3Int position = new Vector3Int(randomPositionX,0,randomPositionY);
@@ -231,7 +232,7 @@ public class DungeonCreator : MonoBehaviour
                     }
                 }
                 if(obj == obj3){
-                    if(!room.IsCorridor){
+                    if(!room.IsCorridor && assezGrande){
                         randomPositionX = random.Next(room.BotomLeftAreaCorner.x + 4,room.TopRightAreaCorner.x - 4);
                         randomPositionY = random.Next(room.BotomLeftAreaCorner.y + 4,room.TopRightAreaCorner.y - 4);
                         Vector3Int position = new Vector3Int(randomPositionX,0,randomPositionY);

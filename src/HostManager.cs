@@ -67,6 +67,7 @@ public class HostManager : MonoBehaviour
     private void OnClientDisconnected(ulong clientId)
     {
         players.Remove(clientId);
+        waiting.Remove(clientId);
         Debug.Log($"Client {clientId} déconnecté !");
     }
     
@@ -102,10 +103,11 @@ public class HostManager : MonoBehaviour
     {
         var (min, max) = GetZombiesPerRoomRange(vague + 1);
         var total = 0;
+        var random = new Random();
         foreach (var roomPosition in DungeonCreator.instance.GetRoomsPositions())
         {
             if (roomPosition.x == spawn.x && roomPosition.y == spawn.y && roomPosition.z == spawn.z) continue;
-            var nb = new Random().Next(min, max + 1);
+            var nb = random.Next(min, max + 1);
             total += nb;
             for (var i = 0; i < nb; i++)
             {
@@ -176,7 +178,7 @@ public class HostManager : MonoBehaviour
     public void ZombieKilled(ulong playerId)
     {
         if (vague == 0) return;
-        players[playerId].kills.Value++;
+        if (players.TryGetValue(playerId, out var killer)) killer.kills.Value++;
         UpdatePlayers();
 
         zombiesLeft--;
@@ -228,6 +230,7 @@ public class HostManager : MonoBehaviour
             {
                 players[player.Key] = player.Value;
             }
+            waiting.Clear();
             UpdatePlayers();
         }
     }

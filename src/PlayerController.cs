@@ -11,7 +11,7 @@ public class PlayerController : NetworkBehaviour
     [SerializeField]
     public float speed = 5f;
     [SerializeField]
-    public float jumpspeed = 60f;
+    public float jumpspeed = 16f;
     [SerializeField]
     public float gravity = 20f;
     private CharacterController _cac;
@@ -185,7 +185,8 @@ public class PlayerController : NetworkBehaviour
     }
 
     public void Revive(){
-        health.Value = 100;
+        if(IsHost) health.Value = 100;
+        dead = false;
         animationstep=0;
         animator.SetInteger("Step",animationstep);
         freeze = false;
@@ -362,6 +363,7 @@ public class PlayerController : NetworkBehaviour
 
     void move()
     {
+        float vitesseVerticale = _moveD.y;
         _moveD = Vector3.zero;
         if (Input.GetKey(UpKeyCode))
         {
@@ -381,7 +383,7 @@ public class PlayerController : NetworkBehaviour
         }
         _moveD = transform.TransformDirection(_moveD); // Convertir les directions locales en directions globales
         _moveD *= speed; // Mise à l'échelle par la vitesse
-        _moveD.y = 0f;
+        _moveD.y = _cac.isGrounded ? 0f : vitesseVerticale;
     
         if (_cac.isGrounded)
         {

@@ -71,7 +71,7 @@ public class PlayerShoot : NetworkBehaviour
         AutoCode = (KeyCode)Enum.Parse(typeof(KeyCode), AutoInput);
 
         ShootInput = Input.GetKey(AttackCode);
-        _playerController = FindObjectOfType<PlayerController>();
+        _playerController = GetComponent<PlayerController>();
         SensiDeBase = _playerController.mouseSensitivity;
     }
     // Update is called once per frame
@@ -269,6 +269,7 @@ public class PlayerShoot : NetworkBehaviour
 
     private void OnGUI()
     {
+        if (!IsOwner) return;
         float viseurSize = 25;
         float myTextureSize = 25;
         GUIStyle font_style = new GUIStyle();

@@ -51,6 +51,7 @@ public class ZombieV3Main : NetworkBehaviour
 
     private void actuplayerlist()
     {
+        playerslist.Clear();
         foreach (var player in FindObjectsByType<PlayerController>(FindObjectsSortMode.None))
         {
             playerslist.Add(player.transform);
@@ -128,6 +129,7 @@ public class ZombieV3Main : NetworkBehaviour
                     TakeDamage = false;
                     Debug.Log("Touche O pressée !");
                     Takedamage(5);
+                    if (life <= 0) return;
                 }
 
                 bool isoTkey = Input.GetKeyDown(KeyCode.O);
@@ -148,7 +150,7 @@ public class ZombieV3Main : NetworkBehaviour
                     agent.isStopped = true;
                     float degats = 0;
                     _animator.SetBool(Attaque, true);
-                    if (1 == Random.Range(1, probacritique))
+                    if (1 == Random.Range(1, probacritique + 1))
                     {
                         degats = nombredegats * multicritique;
                         Debug.Log("COUP CRITIQUE !");
@@ -211,6 +213,8 @@ public class ZombieV3Main : NetworkBehaviour
         Debug.Log("zombie vas mourire dans " + timeToDeath + "secondes ");
 
         Destroy(gameObject, timeToDeath);
+        agent.isStopped = true;
+        enabled = false;
 
 
        _animator.SetBool(IsDead, true);

@@ -320,7 +320,7 @@ public class ZombieV3MainV2 : NetworkBehaviour
     {
         float degats = 0;
         
-        if (1 == Random.Range(1, probacritique ))
+        if (1 == Random.Range(1, probacritique + 1))
         {
             degats = nombredegats * multicritique;
             if(ConsoleLog){

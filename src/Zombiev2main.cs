@@ -46,6 +46,7 @@ public class Zombiev2main : NetworkBehaviour
 
     private void actuplayerlist()
     {
+        playerslist.Clear();
         foreach (var player in FindObjectsByType<PlayerController>(FindObjectsSortMode.None))
         {
             playerslist.Add(player.transform);
@@ -80,11 +81,12 @@ public class Zombiev2main : NetworkBehaviour
             {
                 Debug.Log("Touche O pressée !");
                 Takedamage(5);
+                if (life <= 0) return;
             }
             if (lastattack + cooldownbetweenattack <= Time.time && Vector3.Distance(player.position, transform.position) < rayonattack)
 
             { float degats = 0;
-                if (1==Random.Range(1,probacritique ))
+                if (1==Random.Range(1,probacritique + 1))
                 {
                     degats = nombredegats * multicritique;
                     Debug.Log("COUP CRITIQUE !");
@@ -134,6 +136,8 @@ public class Zombiev2main : NetworkBehaviour
        
         Debug.Log("zombie vas mourire dans "+timeToDeath+"secondes ");
        Destroy(gameObject,timeToDeath);
+       agent.isStopped = true;
+       enabled = false;
         
     }
     public void Takedamage(int degats)

@@ -39,7 +39,7 @@ public class ComponentTests
     {
         Game.Host("key L", "wait 1.5");
         var v2 = Zombie<Zombiev2main>(5, ("life", 5f), ("rayondedetection", 25f), ("rayonattack", 2.5f), ("nombredegats", 10f),
-            ("probacritique", 2), ("multicritique", 3), ("cooldownbetweenattack", 2f));
+            ("probacritique", 1), ("multicritique", 3), ("cooldownbetweenattack", 2f));
         Game.Run("wait 1");
         Assert.Equal(70, Game.Player.health.Value);
         Assert.Equal(Game.Player.transform.position, v2.GetComponent<NavMeshAgent>().destination);
@@ -50,7 +50,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void ZombieV3WaitsOutItsSpawnBitesAndDiesThreeSecondsAfterTheDebugFlag()
+    public void ZombieV3WaitsOutItsSpawnBitesAndDiesThreeSecondsAfterTheDebugFlagBitingNoMore()
     {
         Game.Host("key L", "wait 3");
         var v3 = Zombie<ZombieV3Main>(2, ("life", 5f), ("rayondedetection", 25f), ("rayonattack", 2.5f), ("nombredegats", 10f),
@@ -58,10 +58,12 @@ public class ComponentTests
         Game.Run("wait 0.9");
         Assert.Equal(100, Game.Player.health.Value);
         Game.Run("wait 0.3");
-        Assert.Contains(100 - Game.Player.health.Value, new[] { 10, 20 });
+        var bitten = Game.Player.health.Value;
+        Assert.Contains(100 - bitten, new[] { 10, 20 });
         Scenes.Inspect(v3, "TakeDamage", true);
         Game.Run("wait 2.9");
         Assert.True(v3.GetComponent<Animator>().GetBool(IsDead));
+        Assert.Equal(bitten, Game.Player.health.Value);
         Assert.True(v3);
         Game.Run("wait 0.2");
         Assert.False(v3);

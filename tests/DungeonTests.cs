@@ -74,6 +74,23 @@ public class DungeonTests
     }
 
     [Fact]
+    public void RoomsNarrowerThanEightAreBuiltWithoutProps()
+    {
+        Engine.Reset();
+        var creator = new GameObject("surface zombie v3", typeof(Unity.AI.Navigation.NavMeshSurface)).AddComponent<DungeonCreator>();
+        (creator.dugeonWidth, creator.dungeonLength, creator.roomWidthMin, creator.roomLengthhMin) = (40, 40, 6, 6);
+        (creator.maxIterations, creator.corridorWidth, creator.roomOffset, creator.roomBottomCornerModifier, creator.roomTopCornerModifier) = (20, 2, 1, 0.1f, 0.9f);
+        (creator.wallVertical, creator.wallHorizontal) = (new GameObject("Wall"), new GameObject("Wall"));
+        (creator.obj1, creator.obj2, creator.obj3) = (new GameObject("Barrel"), new GameObject("Crate"), new GameObject("Table"));
+        creator.CreateDungeon(3);
+        var narrow = creator.listoOfRooms.Where(n => !n.IsCorridor && n.TopRightAreaCorner.x - n.BotomLeftAreaCorner.x < 8).ToList();
+        Assert.NotEmpty(narrow);
+        Assert.Equal(creator.listoOfRooms.Count, UnityEngine.AI.NavMesh.floors.Count);
+        var props = Engine.objects.Where(g => g.name is "Barrel" or "Crate" or "Table").Skip(3).Select(g => g.transform.position);
+        Assert.DoesNotContain(props, p => narrow.Any(n => p.x >= n.BotomLeftAreaCorner.x && p.x <= n.TopRightAreaCorner.x && p.z >= n.BotomLeftAreaCorner.y && p.z <= n.TopRightAreaCorner.y));
+    }
+
+    [Fact]
     public void TheHostsDungeonHasFloorsWallsWithDoorsPropsAndANavMesh()
     {
         Game.Host();

@@ -55,6 +55,18 @@ public static class Game
 
     public static PlayerController Player => HostManager.Instance.players[0];
 
+    /// <summary>Another peer's player, spawned here as the server spawns it; an owner on the host sends its spawn RPCs.</summary>
+    public static PlayerController Join(ulong clientId, string name = null)
+    {
+        var player = UnityEngine.Object.Instantiate(Unity.Netcode.NetworkManager.Singleton.NetworkConfig.PlayerPrefab).GetComponent<PlayerController>();
+        player.NetworkObject.SpawnWithOwnership(clientId);
+        if (name == null) return player;
+        player.SetPseudoServerRpc(name);
+        player.SetClientIdServerRpc(clientId);
+        player.SavePlayerServerRpc();
+        return player;
+    }
+
     public static string Hud(string tag) => GameObject.FindGameObjectWithTag(tag).GetComponent<TextMeshProUGUI>().text;
 
     public static ZombieV3MainV2[] Zombies => UnityEngine.Object.FindObjectsByType<ZombieV3MainV2>(FindObjectsSortMode.None);

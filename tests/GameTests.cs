@@ -71,7 +71,12 @@ public class GameTests
         Assert.InRange(Game.Player.energy, 70, 85);
         Assert.Contains($"width:{Game.Player.energy}.00, height:20.00) RGBA(0.00, 0.64, 0.91", Game.Show());
         Game.Run("key Space");
-        Assert.True(body.position.y > 1);
+        var lift = body.position.y;
+        Assert.True(lift > 0);
+        Game.Run("wait 0.1");
+        Assert.True(body.position.y > lift + 0.5f);
+        Game.Run("wait 1");
+        Assert.Equal(0, body.position.y);
 
         Game.Run("mouse 2 0", "mouse 0 -3 10");
         Assert.Equal(10, body.eulerAngles.y, 3);
@@ -102,6 +107,19 @@ public class GameTests
         Game.Run("key Mouse1 30");
         Assert.Equal(30, Game.Player.GetComponentInChildren<Camera>().fieldOfView);
         Assert.Equal(25, Game.Player.GetComponent<PlayerShoot>().lumiere.range);
+    }
+
+    [Fact]
+    public void OnAClientTheRifleAimsAndDrawsForItsOwnPlayerOnly()
+    {
+        Game.Start();
+        Game.Run("type PseudoInput Carol", "click PlayClientButton", "wait 0.1");
+        var other = Game.Join(1);
+        var own = Game.Join(NetworkManager.Singleton.LocalClientId);
+        var shown = Game.Run("key Mouse1 30", "show");
+        Assert.Equal(25 / 3f, own.mouseSensitivity, 3);
+        Assert.Equal(25, other.mouseSensitivity);
+        Assert.Equal(2, shown.Split("gui label \"30/30\"").Length);
     }
 
     [Fact]
@@ -147,14 +165,14 @@ public class GameTests
             health.Add(Game.Player.health.Value);
             velocity = System.Math.Max(velocity, zombie._animator.GetFloat("Velocity"));
         }
-        Assert.True(velocity > 0);
+        Assert.InRange(velocity, 0.05f, zombie.GetComponent<UnityEngine.AI.NavMeshAgent>().speed / 8.5f + 0.01f);
         var bites = health.Zip(health.Skip(1), (a, b) => a - b).Where(d => d != 0).ToList();
         Assert.NotEmpty(bites);
         Assert.All(bites, d => Assert.Contains(d, new[] { 10, 20 }));
     }
 
     [Fact]
-    public void AZombieBiteIsCriticalAboutOnceInNineForDoubleDamage()
+    public void AZombieBiteIsCriticalAboutOnceInTenForDoubleDamage()
     {
         Game.Host("key L", "wait 0.1");
         var zombie = Game.Zombies[0];
@@ -185,11 +203,7 @@ public class GameTests
     public void ADownedPlayerIsRevivedNextWaveAndAllDownEndsTheGame()
     {
         Game.Host();
-        var alice = Object.Instantiate(NetworkManager.Singleton.NetworkConfig.PlayerPrefab).GetComponent<PlayerController>();
-        alice.NetworkObject.SpawnWithOwnership(1);
-        alice.SetPseudoServerRpc("Alice");
-        alice.SetClientIdServerRpc(1);
-        alice.SavePlayerServerRpc();
+        var alice = Game.Join(1, "Alice");
         Game.Run("key L", "wait 1.5");
         var bob = Game.Player;
         bob.TakeDamage(100);
@@ -202,14 +216,42 @@ public class GameTests
         Assert.Equal(100, bob.health.Value);
         Assert.Equal("", Game.Hud("KoText"));
 
-        bob.TakeDamage(100);
         alice.TakeDamage(100);
+        Game.Run("wait 0.1");
+        Assert.Equal("", Game.Hud("EndText"));
+        bob.TakeDamage(100);
         Game.Run("wait 0.1");
         Assert.Equal("Vous avez survecu a 1 vagues", Game.Hud("EndText"));
         Assert.Equal("Appuyer sur L pour lancer la partie", Game.Hud("LaunchText"));
         Assert.Empty(Game.Zombies);
         Game.Run("key L", "wait 0.1");
         Assert.Equal("Vague 1", Game.Hud("VagueText"));
+    }
+
+    [Fact]
+    public void APlayerJoiningMidGameCountsKillsPlaysTheNextGameAndIsForgottenOnceGone()
+    {
+        Game.Host("key L", "wait 4.6");
+        var (carol, dave) = (Game.Join(2, "Carol"), Game.Join(3, "Dave"));
+        var zombies = Game.Zombies;
+        zombies[0].Takedamage(10, 2);
+        Assert.Equal($"{zombies.Length - 1} zombies restants", Game.Hud("ZombiesText"));
+        Assert.DoesNotContain("Carol", Game.Hud("PlayersText"));
+
+        void Leave(PlayerController player)
+        {
+            NetworkManager.Singleton.OnClientDisconnectCallback(player.clientId.Value);
+            player.NetworkObject.Despawn();
+        }
+        Leave(dave);
+        Game.Player.TakeDamage(100);
+        Game.Run("wait 0.1");
+        Assert.Equal("Joueurs :\n Bob: 100PV - 0 Kills\n Carol: 100PV - 0 Kills", Game.Hud("PlayersText"));
+        Leave(carol);
+        Game.Run("key L", "wait 1.5");
+        Game.Player.TakeDamage(100);
+        Game.Run("wait 0.1");
+        Assert.Equal("Joueurs :\n Bob: 100PV - 0 Kills", Game.Hud("PlayersText"));
     }
 
     [Fact]
