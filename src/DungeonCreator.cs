@@ -143,7 +143,7 @@ public class DungeonCreator : MonoBehaviour
 
         foreach (var room in listoOfRooms)
         {
-            bool assezGrande = room.TopRightAreaCorner.x - room.BotomLeftAreaCorner.x >= 8 && room.TopRightAreaCorner.y - room.BotomLeftAreaCorner.y >= 8;
+            bool assezGrande = room is RoomNode salle && salle.Width >= 8 && salle.Length >= 8;
             if(!IsSpawn(room)){
                 //choisir aléatoirement un object dans la lsite objects
                 obj = objects[random.Next(0,objects.Count)];

@@ -83,7 +83,7 @@ public class DungeonTests
         (creator.wallVertical, creator.wallHorizontal) = (new GameObject("Wall"), new GameObject("Wall"));
         (creator.obj1, creator.obj2, creator.obj3) = (new GameObject("Barrel"), new GameObject("Crate"), new GameObject("Table"));
         creator.CreateDungeon(3);
-        var narrow = creator.listoOfRooms.Where(n => !n.IsCorridor && n.TopRightAreaCorner.x - n.BotomLeftAreaCorner.x < 8).ToList();
+        var narrow = creator.listoOfRooms.Where(n => !n.IsCorridor && n is RoomNode { Width: < 8 }).ToList();
         Assert.NotEmpty(narrow);
         Assert.Equal(creator.listoOfRooms.Count, UnityEngine.AI.NavMesh.floors.Count);
         var props = Engine.objects.Where(g => g.name is "Barrel" or "Crate" or "Table").Skip(3).Select(g => g.transform.position);
