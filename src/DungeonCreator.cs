@@ -320,12 +320,12 @@ public class DungeonCreator : MonoBehaviour
     private void CreateMesh(Vector2 bottomleftCorner, Vector2 topRightCorner)
     {
 
-        Vector3 bottomrightCorner1 = new Vector3(bottomleftCorner.x, 0, bottomleftCorner.y);
-        Vector3 bottomrightCorner2 = new Vector3(topRightCorner.x, 0, bottomleftCorner.y);
-        Vector3 topLeftCorner = new Vector3(bottomleftCorner.x, 0, topRightCorner.y);
+        Vector3 bottomLeftVertex = new Vector3(bottomleftCorner.x, 0, bottomleftCorner.y);
+        Vector3 bottomRightVertex = new Vector3(topRightCorner.x, 0, bottomleftCorner.y);
+        Vector3 topLeftVertex = new Vector3(bottomleftCorner.x, 0, topRightCorner.y);
         Vector3 topRightVertex = new Vector3(topRightCorner.x, 0, topRightCorner.y);
         Vector3[] vertices = new Vector3[]{
-            topLeftCorner, topRightVertex, bottomrightCorner1, bottomrightCorner2
+            topLeftVertex, topRightVertex, bottomLeftVertex, bottomRightVertex
         };
         Vector2[] uvs = new Vector2[vertices.Length];
         for (int i = 0; i < uvs.Length; i++)
@@ -365,24 +365,24 @@ public class DungeonCreator : MonoBehaviour
 
         // Each loop walks one edge in unit steps, excluding the far end. A room from (0,0) to
         // (3,2) adds x = 0, 1, 2 at z = 0 and z = 2, plus z = 0, 1 at x = 0 and x = 3.
-        for (int row = (int)bottomrightCorner1.x; row < (int)bottomrightCorner2.x; row++)
+        for (int row = (int)bottomLeftVertex.x; row < (int)bottomRightVertex.x; row++)
         {
-            var wallPosition = new Vector3(row, 0, bottomrightCorner1.z);
+            var wallPosition = new Vector3(row, 0, bottomLeftVertex.z);
             AddWallPositionToList(wallPosition, possibleWallHorizontalPositions, possibleDoorHorizontalPositions);
         }
-        for (int row = (int)topLeftCorner.x; row < (int)topRightCorner.x; row++)
+        for (int row = (int)topLeftVertex.x; row < (int)topRightCorner.x; row++)
         {
             var wallPosition = new Vector3(row, 0, topRightVertex.z);
             AddWallPositionToList(wallPosition, possibleWallHorizontalPositions, possibleDoorHorizontalPositions);
         }
-        for (int col = (int)bottomrightCorner1.z; col < (int)topLeftCorner.z; col++)
+        for (int col = (int)bottomLeftVertex.z; col < (int)topLeftVertex.z; col++)
         {
-            var wallPosition = new Vector3(bottomrightCorner1.x, 0, col);
+            var wallPosition = new Vector3(bottomLeftVertex.x, 0, col);
             AddWallPositionToList(wallPosition, possibleWallVerticalPositions, possibleDoorVerticalPositions);
         }
-        for (int col = (int)bottomrightCorner2.z; col < (int)topRightVertex.z; col++)
+        for (int col = (int)bottomRightVertex.z; col < (int)topRightVertex.z; col++)
         {
-            var wallPosition = new Vector3(bottomrightCorner2.x, 0, col);
+            var wallPosition = new Vector3(bottomRightVertex.x, 0, col);
             AddWallPositionToList(wallPosition, possibleWallVerticalPositions, possibleDoorVerticalPositions);
         }
     }

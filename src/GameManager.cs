@@ -18,8 +18,8 @@ public class GameManager : MonoBehaviour
       pLayer.transform.name = _playerID;
     }
 
-    public static Player GetPlayer(string ZombieId){
+    public static Player GetPlayer(string playerID){
       // Expects the prefixed id. An unknown key throws KeyNotFoundException.
-      return players[ZombieId];
+      return players[playerID];
     }
 }
