@@ -171,11 +171,6 @@ public class PlayerController : NetworkBehaviour
 
         animator=GetComponent<Animator>();
         
-        if (_camera != null)
-        {
-            Vector3 initialRotation = new Vector3(180f, 180f, 0);
-        }
-
         SetupText(playersText, 0.2f);
         SetupText(launchText, 0.3f);
         SetupText(chronoText, 0.4f);

@@ -132,7 +132,6 @@ public class ZombieV3Main : NetworkBehaviour
                     if (life <= 0) return;
                 }
 
-                bool isoTkey = Input.GetKeyDown(KeyCode.O);
                 cooldownbetweenattackisvalid =
                     lastattack + cooldownbetweenattack <= Time.time;
                 if (cooldownbetweenattackisvalid)
